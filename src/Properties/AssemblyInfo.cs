@@ -1,0 +1,5 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("Dll Register")]
+[assembly: AssemblyProduct("Dll Register")]
+[assembly: AssemblyVersion("1.0.0.0")]
