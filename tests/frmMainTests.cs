@@ -33,7 +33,6 @@ namespace DllRegister.Tests
 			Environment.SetEnvironmentVariable("REGSVR32_REGISTRY", registry);
 			form = new frmMain();
 			form.Show();
-			Pump(() => false, 100);
 		}
 
 		[TearDown]
