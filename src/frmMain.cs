@@ -181,8 +181,8 @@ namespace DllRegister
 			Process proc = new Process();
 			try {
 				proc.StartInfo.FileName = "regsvr32.exe";
-				// The /s switch keeps regsvr32 from showing its own dialogs, so only a failure to
-				// start the process reaches the catch below.
+				// The /s switch keeps regsvr32 from showing its own dialogs, so a failure to start
+				// the process, or a failure that only its exit code tells, reaches the catch below.
 				proc.StartInfo.Arguments = "/s \"" + fileName + "\"";
 				// The file name is relative, so the working directory must be set to the file's
 				// folder for regsvr32 to find it.
@@ -190,6 +190,9 @@ namespace DllRegister
 				proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				proc.Start();
 				proc.WaitForExit();
+				if (proc.ExitCode != 0) {
+					throw new Exception();
+				}
 				error = false;
 			} catch (Exception) {
 				MessageBox.Show("Cannot register " + file, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -207,6 +210,9 @@ namespace DllRegister
 				proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				proc.Start();
 				proc.WaitForExit();
+				if (proc.ExitCode != 0) {
+					throw new Exception();
+				}
 				error = false;
 			} catch (Exception) {
 				MessageBox.Show("Cannot unregister " + file, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -220,7 +226,7 @@ namespace DllRegister
 		private void frmMainLoad(object sender, EventArgs e) {
 			// Places the window in the bottom-right corner of the working area of the screen it is
 			// on.
-			this.SetBounds(Screen.GetWorkingArea(this).Width - this.Width, Screen.GetWorkingArea(this).Height - this.Height, this.Width, this.Height);
+			this.SetBounds(Screen.GetWorkingArea(this).Right - this.Width, Screen.GetWorkingArea(this).Bottom - this.Height, this.Width, this.Height);
 		}
 
 		private void timerFadeTick(object sender, EventArgs e) {
@@ -268,9 +274,12 @@ namespace DllRegister
 		}
 
 		private void splitContainerRegisterDragDrop(object sender, DragEventArgs e) {
-			files = (string[])e.Data.GetData("FileDrop", false);
-			// RunWorkerAsync throws if this worker is still busy with an earlier drop.
-			registerWorker.RunWorkerAsync();
+			// A drop while either worker is still busy is ignored: RunWorkerAsync would throw, and
+			// both workers share the fields below.
+			if (!registerWorker.IsBusy && !unregisterWorker.IsBusy) {
+				files = (string[])e.Data.GetData("FileDrop", false);
+				registerWorker.RunWorkerAsync();
+			}
 			fade = true;
 			timerFade.Start();
 		}
@@ -281,8 +290,10 @@ namespace DllRegister
 		}
 
 		private void splitContainerUnregisterDragDrop(object sender, DragEventArgs e) {
-			files = (string[])e.Data.GetData("FileDrop", false);			
-			unregisterWorker.RunWorkerAsync();
+			if (!registerWorker.IsBusy && !unregisterWorker.IsBusy) {
+				files = (string[])e.Data.GetData("FileDrop", false);
+				unregisterWorker.RunWorkerAsync();
+			}
 			fade = true;
 			timerFade.Start();
 		}		
@@ -291,31 +302,34 @@ namespace DllRegister
 		#region Background workers
 		private void registerWorkerDoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
 			// The directory and file name go into shared fields because doRegister reads them
-			// instead of its argument, and the completion handler reports the last one.
+			// instead of its argument, and the completion handler reports the last library; with
+			// none among the files, error stays set and the status is left as it was.
+			error = true;
 			foreach (string file in files) {
-				dirName = Path.GetDirectoryName(file);
-				fileName = Path.GetFileName(file);
 				// Only DLL and OCX names are passed on, compared without case; any other dropped
 				// file is skipped without a message.
-				if (fileName.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".ocx", StringComparison.OrdinalIgnoreCase)) {
+				if (file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".ocx", StringComparison.OrdinalIgnoreCase)) {
+					dirName = Path.GetDirectoryName(file);
+					fileName = Path.GetFileName(file);
 					doRegister(file);
 				}
 			}
 		}
 
 		private void unregisterWorkerDoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
+			error = true;
 			foreach (string file in files) {
-				dirName = Path.GetDirectoryName(file);
-				fileName = Path.GetFileName(file);
-				if (fileName.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".ocx", StringComparison.OrdinalIgnoreCase)) {
+				if (file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".ocx", StringComparison.OrdinalIgnoreCase)) {
+					dirName = Path.GetDirectoryName(file);
+					fileName = Path.GetFileName(file);
 					doUnregister(file);
 				}
 			}
 		}
 
 		private void registerWorkerRunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
-			// The error flag comes only from the last file processed, so earlier failures do not
-			// block this message.
+			// The error flag comes only from the last library processed; each earlier failure has
+			// had its own error box.
 			if (!error) {
 				lblStatus.Text = fileName + " registered.";
 			}

@@ -74,7 +74,7 @@ namespace DllRegister.Tests
 		[Test]
 		public void StartsAtBottomRightOfWorkingArea() {
 			Rectangle area = Screen.GetWorkingArea(form);
-			Assert.AreEqual(new Point(area.Width - form.Width, area.Height - form.Height), form.Location);
+			Assert.AreEqual(new Point(area.Right - form.Width, area.Bottom - form.Height), form.Location);
 			Assert.IsTrue(form.TopMost);
 			Assert.AreEqual("Ready...", Status);
 		}
@@ -94,7 +94,12 @@ namespace DllRegister.Tests
 
 		[Test]
 		public void RegistersDroppedLibrariesOnly() {
-			Drop(Field<SplitContainer>("splitContainer").Panel1, "notes.txt", "b.OCX", "c.dll");
+			SplitContainer split = Field<SplitContainer>("splitContainer");
+			Drop(split.Panel1, "notes.txt", "b.OCX", "c.dll");
+			// Drops on either panel while that batch is still busy are ignored.
+			Drop(split.Panel1, "d.dll");
+			Drop(split.Panel2, "b.OCX");
+			Assert.IsFalse(Field<System.ComponentModel.BackgroundWorker>("unregisterWorker").IsBusy);
 			Pump(() => Status != "Ready...", 10000);
 			Assert.AreEqual("c.dll registered.", Status);
 			Assert.AreEqual(new[] { Path.Combine(dir, "b.OCX"), Path.Combine(dir, "c.dll") }, File.ReadAllLines(registry));
@@ -109,16 +114,23 @@ namespace DllRegister.Tests
 			Assert.AreEqual(new[] { Path.Combine(dir, "b.OCX") }, File.ReadAllLines(registry));
 		}
 
-		[Test]
-		public void ShowsErrorWhenRegsvr32CannotStart() {
-			Environment.SetEnvironmentVariable("PATH", oldPath);
-			Drop(Field<SplitContainer>("splitContainer").Panel1, "c.dll");
+		[TestCase("register", false)]
+		[TestCase("register", true)]
+		[TestCase("unregister", true)]
+		public void ShowsErrorWhenRegsvr32CannotStartOrFails(string verb, bool regsvr32Found) {
+			if (!regsvr32Found) {
+				Environment.SetEnvironmentVariable("PATH", oldPath);
+			}
+			SplitContainer split = Field<SplitContainer>("splitContainer");
+			// c.dll is never written, so the stand-in, where it is found, exits with an error code.
+			string path = Path.Combine(dir, "c.dll");
+			Raise(verb == "register" ? split.Panel1 : split.Panel2, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
 			Form box = null;
 			Pump(() => (box = FindOpenForm("Error")) != null, 10000);
 			Assert.IsNotNull(box, "no error box");
-			Assert.AreEqual("Cannot register " + Path.Combine(dir, "c.dll"), box.GetType().GetField("msgbox_text", Hidden).GetValue(box));
+			Assert.AreEqual("Cannot " + verb + " " + path, box.GetType().GetField("msgbox_text", Hidden).GetValue(box));
 			box.BeginInvoke(new Action(box.Close));
-			Pump(() => !Field<System.ComponentModel.BackgroundWorker>("registerWorker").IsBusy, 10000);
+			Pump(() => !Field<System.ComponentModel.BackgroundWorker>(verb + "Worker").IsBusy, 10000);
 			Assert.AreEqual("Ready...", Status);
 		}
 
