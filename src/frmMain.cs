@@ -277,7 +277,7 @@ namespace DllRegister
 			// A drop while either worker is still busy is ignored: RunWorkerAsync would throw, and
 			// both workers share the fields below.
 			if (!registerWorker.IsBusy && !unregisterWorker.IsBusy) {
-				files = (string[])e.Data.GetData("FileDrop", false);
+				files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 				registerWorker.RunWorkerAsync();
 			}
 			fade = true;
@@ -291,7 +291,7 @@ namespace DllRegister
 
 		private void splitContainerUnregisterDragDrop(object sender, DragEventArgs e) {
 			if (!registerWorker.IsBusy && !unregisterWorker.IsBusy) {
-				files = (string[])e.Data.GetData("FileDrop", false);
+				files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
 				unregisterWorker.RunWorkerAsync();
 			}
 			fade = true;
