@@ -56,6 +56,10 @@ namespace DllRegister.Tests
 			foreach (string path in paths) {
 				File.WriteAllText(path, "");
 			}
+			DropPaths(panel, paths);
+		}
+
+		private static void DropPaths(Control panel, params string[] paths) {
 			Raise(panel, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
 		}
 
@@ -124,7 +128,7 @@ namespace DllRegister.Tests
 			SplitContainer split = Field<SplitContainer>("splitContainer");
 			// c.dll is never written, so the stand-in, where it is found, exits with an error code.
 			string path = Path.Combine(dir, "c.dll");
-			Raise(verb == "register" ? split.Panel1 : split.Panel2, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+			DropPaths(verb == "register" ? split.Panel1 : split.Panel2, path);
 			Form box = null;
 			Pump(() => (box = FindOpenForm("Error")) != null, 10000);
 			Assert.IsNotNull(box, "no error box");
